@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace OfficeDocs
+{
+    public partial class App : Application
+    {
+    }
+}
