@@ -300,6 +300,7 @@ namespace OfficeDocs
         {
             IsWritingMode = false;
             PenButton.IsChecked = false;
+            EraserButton.IsChecked = false;
             PenSubTools.Opacity = .3;
             PenSubTools.IsEnabled = false;
             PictureInkCanvas.EditingMode = InkCanvasEditingMode.None;
