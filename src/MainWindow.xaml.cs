@@ -80,8 +80,8 @@ namespace OfficeDocs
             //当天批注捕获目录
             string date;
             // ToLongDateString follows the current culture, so the folder name changes with
-            // regional settings; InkSave_Click builds the same name and relies on this folder
-            // existing.
+            // regional settings; InkSave_Click builds the same name, and inkSave makes the folder
+            // again when the app has run past midnight.
             date = DateTime.Now.ToLongDateString();
             t_bool = Directory.Exists(@"C:\iWiiBoardConfig\Snapshots\" + date);
             if (!t_bool)
@@ -106,14 +106,14 @@ namespace OfficeDocs
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            // Removes the previous conversion output before a new file is picked, so only one
-            // generated .xps is kept at a time.
-            this.deleteXPSFile();
             OpenFileDialog fd = new OpenFileDialog();
             fd.CheckFileExists = true;
             fd.Filter = "PowerPoint Format (*.ppt,*.pptx)|*.ppt;*.pptx|Word Format (*.doc,*.docx)|*.doc;*.docx|Excel Format (*.xls,*.xlsx)|*.xls;*.xlsx";
             if (fd.ShowDialog(this).GetValueOrDefault())
             {
+                // Removes the previous conversion output once a new file is picked, so only one
+                // generated .xps is kept at a time; a cancelled dialog keeps the shown pages' .xps.
+                this.deleteXPSFile();
                 string filePath = fd.FileName;
                 // The XPS is written next to the source file, e.g. "lesson.pptx" becomes
                 // "lesson.pptx.xps"; it is passed by ref, so ConvertToXps may change the path.
@@ -144,6 +144,12 @@ namespace OfficeDocs
                         break;
                     case ConversionResult.ErrorUnableToExportToXps:
                         break;
+                }
+                if (result.Result != ConversionResult.OK)
+                {
+                    // The previous pages' .xps is deleted already, so they go too.
+                    itemsControl.Items.Clear();
+                    MessageBox.Show(this, "文件转换失败：" + result.Result, "OfficeDocs");
                 }
             }
         }
@@ -387,7 +393,9 @@ namespace OfficeDocs
         private void fangda_Click(object sender, RoutedEventArgs e)
         {
             // Grows each page by 100 in both directions, e.g. 800 x 600 becomes 900 x 700; there
-            // is no upper bound.
+            // is no upper bound. Without an .xps (none opened, or its conversion failed) it does
+            // nothing.
+            if (!File.Exists(xpsFilePath)) return;
             ConvertAndDisplay(xpsFilePath, this.CurrentWidth + 100, this.CurrentHeight + 100);
         }
 
@@ -396,6 +404,7 @@ namespace OfficeDocs
             // Stops at the base width of 800, so the pages never shrink below the size they opened
             // at.
             if (this.CurrentWidth - 100 < 800) return;
+            if (!File.Exists(xpsFilePath)) return;
             ConvertAndDisplay(xpsFilePath, this.CurrentWidth - 100, this.CurrentHeight - 100);
         }
 
@@ -507,7 +516,7 @@ namespace OfficeDocs
                 win.Owner = this;
                 win.Show();
                 // Filter 2 selects the bitmap branch of inkSave; the folder is the day folder made
-                // in the constructor, which is missing if the app runs past midnight.
+                // in the constructor, or by inkSave if the app has run past midnight.
                 inkSave(@"C:\iWiiBoardConfig\Snapshots\" + date + @"\ink" + filename + ".bmp", 2);
                 win.Close();
             }
@@ -516,6 +525,7 @@ namespace OfficeDocs
         {
             try
             {
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_FileName));
                 // Saving maybe as Isf or as a Bitmap
                 using (FileStream filestream = new FileStream(_FileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
@@ -548,8 +558,9 @@ namespace OfficeDocs
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(this, "保存失败：" + ex.Message, "OfficeDocs");
             }
         }
 
