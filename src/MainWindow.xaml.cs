@@ -71,20 +71,16 @@ namespace OfficeDocs
             this.PictureInkCanvas.MouseUp += new MouseButtonEventHandler(PictureInkCanvas_MouseUp);
 
             //是否存在课件目录
-            bool t_bool;
-            t_bool = Directory.Exists(@"C:\iWiiBoardConfig\Snapshots");
-            if (!t_bool)
+            if (!Directory.Exists(@"C:\iWiiBoardConfig\Snapshots"))
             {
                 Directory.CreateDirectory(@"C:\iWiiBoardConfig\Snapshots");
             }
             //当天批注捕获目录
-            string date;
             // ToLongDateString follows the current culture, so the folder name changes with
             // regional settings; InkSave_Click builds the same name, and inkSave makes the folder
             // again when the app has run past midnight.
-            date = DateTime.Now.ToLongDateString();
-            t_bool = Directory.Exists(@"C:\iWiiBoardConfig\Snapshots\" + date);
-            if (!t_bool)
+            string date = DateTime.Now.ToLongDateString();
+            if (!Directory.Exists(@"C:\iWiiBoardConfig\Snapshots\" + date))
             {
                 Directory.CreateDirectory(@"C:\iWiiBoardConfig\Snapshots\" + date);
             }
@@ -502,16 +498,11 @@ namespace OfficeDocs
         {
             if (!string.IsNullOrEmpty(this.xpsFilePath))
             {
-                string date = string.Empty;
-                string filename = string.Empty;
-                string minute = string.Empty;
                 // Long time text contains colons, which are illegal in file names, so they become
                 // underscores, e.g. "14:05:09" gives "ink14_05_09.bmp" on colon-separated time
                 // formats.
-                minute = DateTime.Now.ToLongTimeString();
-                filename = minute;
-                filename = filename.Replace(":", "_");
-                date = DateTime.Now.ToLongDateString();
+                string filename = DateTime.Now.ToLongTimeString().Replace(":", "_");
+                string date = DateTime.Now.ToLongDateString();
                 PleaseWait win = new PleaseWait();
                 win.Owner = this;
                 win.Show();
@@ -538,8 +529,6 @@ namespace OfficeDocs
                     }
                     else // Image File
                     {
-                        int width = int.Parse(this.PictureInkCanvas.Margin.Left.ToString());
-
                         // Saving InkCanvas to a bitmap
                         RenderTargetBitmap rtb =
                             new RenderTargetBitmap((int)(this.ScrollViewer.ActualWidth), (int)(this.itemsControl.ActualHeight), 0, 0, PixelFormats.Default);
