@@ -159,9 +159,6 @@ namespace OfficeDocs
                         File.Delete(xpsFilePath);
                 }
                 catch { }
-                finally
-                {
-                }
 
             }
 
@@ -173,32 +170,26 @@ namespace OfficeDocs
         /// </summary>
         private void ConvertAndDisplay(string xpsPath, int iWidth, int iHeight)
         {
-            try
-            {
-                itemsControl.Items.Clear();
+            itemsControl.Items.Clear();
 
-                // The document is disposed on leaving this block while the page visuals stay
-                // referenced by the VisualBrush in each ContentPanel.
-                using (XpsDocument xpsDoc = new XpsDocument(xpsPath, System.IO.FileAccess.Read))
-                {
-                    FixedDocumentSequence fixedDocSeq = xpsDoc.GetFixedDocumentSequence();
-                    DocumentPaginator docPaginator = fixedDocSeq.DocumentPaginator;
-                    for (int pageNumber = 0; pageNumber < docPaginator.PageCount; pageNumber++)
-                    {
-                        Visual vs = docPaginator.GetPage(pageNumber).Visual;
-                        ContentPanel ccp = new ContentPanel(vs);
-                        ccp.Width = iWidth;
-                        ccp.Height = iHeight;
-                        // Remembered so the zoom buttons can step relative to the current page
-                        // size.
-                        this.CurrentWidth = iWidth;
-                        this.CurrentHeight = iHeight;
-                        this.itemsControl.Items.Add(CreateStackPanel(ccp));
-                    }
-                }
-            }
-            finally
+            // The document is disposed on leaving this block while the page visuals stay
+            // referenced by the VisualBrush in each ContentPanel.
+            using (XpsDocument xpsDoc = new XpsDocument(xpsPath, System.IO.FileAccess.Read))
             {
+                FixedDocumentSequence fixedDocSeq = xpsDoc.GetFixedDocumentSequence();
+                DocumentPaginator docPaginator = fixedDocSeq.DocumentPaginator;
+                for (int pageNumber = 0; pageNumber < docPaginator.PageCount; pageNumber++)
+                {
+                    Visual vs = docPaginator.GetPage(pageNumber).Visual;
+                    ContentPanel ccp = new ContentPanel(vs);
+                    ccp.Width = iWidth;
+                    ccp.Height = iHeight;
+                    // Remembered so the zoom buttons can step relative to the current page
+                    // size.
+                    this.CurrentWidth = iWidth;
+                    this.CurrentHeight = iHeight;
+                    this.itemsControl.Items.Add(CreateStackPanel(ccp));
+                }
             }
         }
         #endregion
