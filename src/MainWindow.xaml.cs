@@ -276,9 +276,9 @@ namespace OfficeDocs
 
         #endregion
 
-        #region Close Expanded Image
+        #region Close
 
-        private void CloseExpandedImage(object sender, RoutedEventArgs e)
+        private void Close_Click(object sender, RoutedEventArgs e)
         {
             this.deleteXPSFile();
             this.Close();
