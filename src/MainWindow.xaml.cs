@@ -166,10 +166,12 @@ namespace OfficeDocs
 
         /// <summary>
         /// Rebuilds every page panel at the given size; used for both the first load and each zoom
-        /// step, so ink is not rescaled with the pages.
+        /// step, so ink is not rescaled with the pages. Without an .xps (none opened, or its
+        /// conversion failed) it leaves the pages as they are.
         /// </summary>
         private void ConvertAndDisplay(string xpsPath, int iWidth, int iHeight)
         {
+            if (!File.Exists(xpsPath)) return;
             itemsControl.Items.Clear();
 
             // The document is disposed on leaving this block while the page visuals stay
@@ -380,9 +382,7 @@ namespace OfficeDocs
         private void fangda_Click(object sender, RoutedEventArgs e)
         {
             // Grows each page by 100 in both directions, e.g. 800 x 600 becomes 900 x 700; there
-            // is no upper bound. Without an .xps (none opened, or its conversion failed) it does
-            // nothing.
-            if (!File.Exists(xpsFilePath)) return;
+            // is no upper bound.
             ConvertAndDisplay(xpsFilePath, this.CurrentWidth + 100, this.CurrentHeight + 100);
         }
 
@@ -391,7 +391,6 @@ namespace OfficeDocs
             // Stops at the base width of 800, so the pages never shrink below the size they opened
             // at.
             if (this.CurrentWidth - 100 < 800) return;
-            if (!File.Exists(xpsFilePath)) return;
             ConvertAndDisplay(xpsFilePath, this.CurrentWidth - 100, this.CurrentHeight - 100);
         }
 
